@@ -8,9 +8,6 @@ using System.Collections;
 using UnityEngine.SceneManagement;
 using System.Runtime.InteropServices;
 using System.Text;
-#if UNITY_ANDROID
-using UnityEngine.Purchasing;
-#endif
 
 public class GobalController : MonoBehaviour
 {

@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using AddComponent;
 using System.Collections.Generic;
-using UnityEngine.Networking;
-using GPStore;
 using PrineLia;
 using System;
 using UnityEngine.SceneManagement;

@@ -66,8 +66,8 @@ public class ListItemCell : ListItemBase
             // item's picture. If the load fails, the placeholder stays.
             rawImage.texture = placeHolderTexture;
 
-            bool isFromStreamingAssetsFolder; // out参数
-            string url = ResourceUtil.instance.GetThumbnailURL(info, out isFromStreamingAssetsFolder);
+            bool isFromStreamingAssetsFolder = false;
+            string url = ResourceUtil.instance.GetThumbnailURL(info, ref isFromStreamingAssetsFolder);
             // Set before loading starts. Load's callbacks compare against it to ignore a download
             // that finished after the cell moved on to another item.
             _CurrentRequestedURL = url;

@@ -1,6 +1,5 @@
 using System.IO;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// Helper class for game use

@@ -1,0 +1,29 @@
+// Stand-in for the install-tracking SDK: calls are logged and kept.
+using UnityEngine;
+
+public static class AppsFlyer
+{
+    public static string appID;
+    public static string devKey;
+    public static string callbackObject;
+    public static int launches;
+
+    public static void setAppID(string id)
+    {
+        appID = id;
+        Debug.Log("AppsFlyer: app id " + id);
+    }
+
+    public static void init(string key, string callbackObjectName)
+    {
+        devKey = key;
+        callbackObject = callbackObjectName;
+        Debug.Log("AppsFlyer: init " + callbackObjectName);
+    }
+
+    public static void trackAppLaunch()
+    {
+        launches++;
+        Debug.Log("AppsFlyer: app launch");
+    }
+}
