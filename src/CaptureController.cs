@@ -132,8 +132,8 @@ public class CaptureController : MonoBehaviour
         {
             if (captureStillImage)
             {
-                // The still is read from the destination before this frame's blit writes to it.
-                this.dumpedStillImage = GetRTPixels(destTexture);
+                // The still is read from this render's source, the view on the background just set up.
+                this.dumpedStillImage = GetRTPixels(sourceTexture);
 
                 System.IO.File.WriteAllBytes(capturedImagedName, dumpedStillImage.EncodeToJPG());
 
