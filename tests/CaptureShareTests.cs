@@ -63,6 +63,8 @@ public class CaptureShareTests : MainTest
         IAPManager.instance.MakeSubscriber();
         Assert.Null(Host.Find("WaterMark"));
         Near(plain, Pixel(png, 824, 20));
+        Do("press CloseCapture");
+        Assert.False(Gc.captureFrameCanvas.enabled);
     }
 
     [Fact]

@@ -5,6 +5,11 @@ using Xunit;
 
 public class PaintTests : MainTest
 {
+    static float Alpha(int x, int y, int z)
+    {
+        return GameObject.Find("Voxel (" + x + ", " + y + ", " + z + ")").GetComponent<MeshFilter>().mesh.colors[0].a;
+    }
+
     [Fact]
     public void Load_BuildsPaletteRestoresProgressAndShowsTutorialOnce()
     {
@@ -23,8 +28,16 @@ public class PaintTests : MainTest
         Assert.True(Painted(2, 0, 4) && Painted(2, 2, 1));
         Assert.False(Painted(2, 0, 5));
         Assert.Equal(34, MVImporter.colorCountArray[2]);
+        Assert.Equal(984, Gc.bottomContent.GetComponent<RectTransform>().sizeDelta.x);
         RunUntil(() => Gc.tutorialPanel.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("tutalShowed"));
+        Do("press TutorialPage1");
+        Assert.Null(Host.Find("TutorialPage2"));
+        Do("wait 1");
+        Do("press TutorialPage2");
+        Do("wait 1");
+        Do("press TutorialPage3");
+        Assert.False(Gc.tutorialPanel.activeSelf);
         Do("press BackButton");
         Home();
         Open("Tree");
@@ -38,6 +51,8 @@ public class PaintTests : MainTest
         StartGame();
         Open("Cube");
         Do("press PaletteContent/1");
+        Assert.Equal(0.7f, Alpha(0, 0, 0), 3);
+        Assert.Equal(1f, Alpha(0, 0, 1));
         Tap(0, 0, 0);
         Assert.True(Painted(0, 0, 0));
         Assert.Equal(49, MVImporter.colorCountArray[1]);

@@ -23,6 +23,14 @@ public class StartupServicesTests : GameTest
     }
 
     [Fact]
+    public void AndroidShare_SharesAndShowsAToast()
+    {
+        AndroidShare.ShareToIns();
+        AndroidShare.ShareToFacebook();
+        Assert.Equal(new[] { "Share: instagram ", "Toast: 进入ins分享", "Share: facebook ", "Toast: 进入facebook分享" }, Engine.Log);
+    }
+
+    [Fact]
     public void GameHelper_TellsDevicesMakesFoldersAndLoadsImages()
     {
         Assert.True(GPGameHelper.IsPhone());
