@@ -8,17 +8,11 @@ namespace com.prinelia.imagetovideo
     public class VideoUtils
     {
         public string path;
-        public int width;
-        public int height;
-        public int bitRate;
         public List<byte[]> frames = new List<byte[]>();
 
         public void onVideoBegin(string path, int width, int height, int bitRate)
         {
             this.path = path;
-            this.width = width;
-            this.height = height;
-            this.bitRate = bitRate;
             frames.Clear();
             Debug.Log("Video: begin " + path);
         }

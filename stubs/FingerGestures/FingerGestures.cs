@@ -13,17 +13,14 @@ public class FingerGestures : MonoBehaviour
 
 public enum GestureRecognitionState
 {
-    Ready,
     Started,
     InProgress,
     Failed,
-    Ended,
-    Recognized = Ended
+    Ended
 }
 
 public class Gesture
 {
-    public Vector2 Position;
 }
 
 public class TapGesture : Gesture
@@ -144,9 +141,7 @@ public class TapRecognizer : GestureRecognizer
     {
         if (!moved && heldTime <= MaxDuration)
         {
-            TapGesture gesture = new TapGesture();
-            gesture.Position = pos;
-            Send(gesture);
+            Send(new TapGesture());
         }
     }
 }
@@ -171,9 +166,7 @@ public class LongPressRecognizer : GestureRecognizer
         if (!fired && !moved && heldTime >= Duration)
         {
             fired = true;
-            LongPressGesture gesture = new LongPressGesture();
-            gesture.Position = pos;
-            Send(gesture);
+            Send(new LongPressGesture());
         }
     }
 }
@@ -197,11 +190,11 @@ public class DragRecognizer : GestureRecognizer
         if (!started && moved)
         {
             started = true;
-            SendDrag(GestureRecognitionState.Started, pos, pos - startPos);
+            SendDrag(GestureRecognitionState.Started, pos - startPos);
         }
         else if (started && pos != lastPos)
         {
-            SendDrag(GestureRecognitionState.InProgress, pos, pos - lastPos);
+            SendDrag(GestureRecognitionState.InProgress, pos - lastPos);
         }
     }
 
@@ -210,15 +203,14 @@ public class DragRecognizer : GestureRecognizer
         if (started)
         {
             started = false;
-            SendDrag(GestureRecognitionState.Ended, pos, pos - lastPos);
+            SendDrag(GestureRecognitionState.Ended, pos - lastPos);
         }
     }
 
-    void SendDrag(GestureRecognitionState state, Vector2 pos, Vector2 delta)
+    void SendDrag(GestureRecognitionState state, Vector2 delta)
     {
         DragGesture gesture = new DragGesture();
         gesture.State = state;
-        gesture.Position = pos;
         gesture.DeltaMove = delta;
         Send(gesture);
     }
@@ -238,7 +230,6 @@ public class PinchRecognizer : GestureRecognizer
         if (delta != 0f && !Blocked())
         {
             PinchGesture gesture = new PinchGesture();
-            gesture.Position = PointerPosition();
             gesture.Delta = delta;
             Send(gesture);
         }

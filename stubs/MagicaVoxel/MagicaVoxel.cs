@@ -151,25 +151,15 @@ public class MVVoxModel : MonoBehaviour
 
         Vector3[] vertices = new Vector3[24];
         Color[] colors = new Color[24];
-        int[] triangles = new int[36];
         for (int i = 0; i < 24; i++)
         {
             int c = faceCorners[i];
             vertices[i] = new Vector3((c & 1) - 0.5f, ((c >> 1) & 1) - 0.5f, ((c >> 2) & 1) - 0.5f);
             colors[i] = vox.palatte[voxel.colorIndex];
         }
-        for (int f = 0; f < 6; f++)
-        {
-            int[] quad = { 0, 1, 2, 0, 2, 3 };
-            for (int k = 0; k < 6; k++)
-            {
-                triangles[f * 6 + k] = f * 4 + quad[k];
-            }
-        }
         Mesh mesh = new Mesh();
         mesh.vertices = vertices;
         mesh.colors = colors;
-        mesh.triangles = triangles;
         go.AddComponent<MeshFilter>().mesh = mesh;
         go.AddComponent<MeshRenderer>().material = voxMaterial;
         go.AddComponent<BoxCollider>().size = Vector3.one;

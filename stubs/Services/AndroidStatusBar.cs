@@ -5,11 +5,8 @@ public static class AndroidStatusBar
 {
     public enum States
     {
-        Unknown,
         Visible,
-        VisibleOverContent,
-        TranslucentOverContent,
-        Hidden
+        TranslucentOverContent
     }
 
     static States state = States.Visible;

@@ -4,8 +4,6 @@ using UnityEngine;
 public static class AppsFlyer
 {
     public static string appID;
-    public static string devKey;
-    public static string callbackObject;
     public static int launches;
 
     public static void setAppID(string id)
@@ -16,8 +14,6 @@ public static class AppsFlyer
 
     public static void init(string key, string callbackObjectName)
     {
-        devKey = key;
-        callbackObject = callbackObjectName;
         Debug.Log("AppsFlyer: init " + callbackObjectName);
     }
 

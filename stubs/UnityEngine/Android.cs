@@ -5,7 +5,7 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         Type type;
         object instance;
@@ -25,7 +25,7 @@ namespace UnityEngine
         {
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
-                Type t = a.GetType(className.Replace('$', '+'));
+                Type t = a.GetType(className);
                 if (t != null) return t;
             }
             throw new Exception("AndroidJavaClass: no class " + className);
@@ -85,12 +85,9 @@ namespace UnityEngine
         public T GetStatic<T>(string fieldName)
         {
             FieldInfo f = type.GetField(fieldName, BindingFlags.Public | BindingFlags.Static);
-            PropertyInfo p = type.GetProperty(fieldName, BindingFlags.Public | BindingFlags.Static);
-            if (f == null && p == null) throw new Exception("AndroidJavaObject: no static field " + type.FullName + "." + fieldName);
-            return As<T>(f != null ? f.GetValue(null) : p.GetValue(null));
+            if (f == null) throw new Exception("AndroidJavaObject: no static field " + type.FullName + "." + fieldName);
+            return As<T>(f.GetValue(null));
         }
-
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -7,12 +7,11 @@ using System.Reflection;
 namespace UnityEngine;
 
 [Flags]
-public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
+public enum HideFlags { HideAndDontSave = 61 }
 
 public enum KeyCode
 {
-    None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-    Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+    Escape = 27,
     A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
 }
 
@@ -31,18 +30,14 @@ public class Object
     public static bool operator ==(Object a, Object b) => a && b ? ReferenceEquals(a, b) : (bool)a == (bool)b;
     public static bool operator !=(Object a, Object b) => !(a == b);
     public static implicit operator bool(Object o) => (object)o != null && !o.dead;
-    public override string ToString() => dead ? "null" : name + " (" + GetType().FullName + ")";
 
-    public static void Destroy(Object obj) => Destroy(obj, 0);
-    public static void DestroyImmediate(Object obj) => Destroy(obj, 0);
+    public static void DestroyImmediate(Object obj) => Destroy(obj);
 
-    public static void Destroy(Object obj, float t)
+    public static void Destroy(Object obj)
     {
         if (!obj)
             return;
-        if (t > 0)
-            Engine.later.Add(new KeyValuePair<double, Object>(Time.now + t, obj));
-        else if (obj is GameObject g)
+        if (obj is GameObject g)
             g.Kill(true);
         else if (obj is Transform)
             Debug.LogError("Can't destroy Transform component of '" + obj.name + "'.");
@@ -280,8 +275,6 @@ public sealed class GameObject : Object
         return list.ToArray();
     }
 
-    public void SendMessage(string methodName) => SendMessage(methodName, null);
-
     public void SendMessage(string methodName, object value)
     {
         foreach (Component c in comps.ToArray())
@@ -314,13 +307,10 @@ public class Component : Object
     public GameObject gameObject => go;
     public Transform transform => go.tr;
     public override string name { get => go.name; set => go.name = value; }
-    public string tag { get => go.tag; set => go.tag = value; }
+    public string tag => go.tag;
 
     public T GetComponent<T>() => go.GetComponent<T>();
-    public Component GetComponent(Type type) => go.GetComponent(type);
     public T[] GetComponents<T>() => go.GetComponents<T>();
-    public void SendMessage(string methodName) => go.SendMessage(methodName, null);
-    public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
 
     internal virtual void Kill() => dead = true;
 }
@@ -384,8 +374,6 @@ public class MonoBehaviour : Behaviour
         return c;
     }
 
-    public void StopCoroutine(Coroutine routine) => routine?.Stop();
-
     public void StopAllCoroutines()
     {
         foreach (Coroutine c in routines.ToArray())
@@ -393,9 +381,7 @@ public class MonoBehaviour : Behaviour
     }
 }
 
-public class YieldInstruction { }
-
-public sealed class WaitForSeconds : YieldInstruction
+public sealed class WaitForSeconds
 {
     internal float seconds;
 
@@ -416,7 +402,7 @@ public sealed class WaitUntil : CustomYieldInstruction
     public override bool keepWaiting => !predicate();
 }
 
-public sealed class Coroutine : YieldInstruction
+public sealed class Coroutine
 {
     internal MonoBehaviour owner;
     internal Stack<IEnumerator> stack = new Stack<IEnumerator>();

@@ -11,7 +11,6 @@ namespace UnityEngine
         public static List<string> Log = new List<string>();
         internal static List<GameObject> objects = new List<GameObject>();
         internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        internal static List<KeyValuePair<double, Object>> later = new List<KeyValuePair<double, Object>>();
         internal static List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
         internal static List<AsyncOperation> loads = new List<AsyncOperation>();
         internal static int building, frameCount;
@@ -19,18 +18,11 @@ namespace UnityEngine
 
         public static void AddScene(string name, Action build) => scenes.Add(new KeyValuePair<string, Action>(name, build));
 
-        public static void Run(float seconds)
-        {
-            for (int n = (int)Math.Ceiling(seconds * 30 - 1e-4); n > 0; n--)
-                Frame();
-        }
-
         public static void Frame()
         {
             WWW.Settle();
             frameCount++;
             Time.now += Time.deltaTime;
-            Time.unscaledNow += Time.Step;
             AsyncOperation op = loads.Find(o => o.allowSceneActivation);
             if (op != null)
                 Activate(op);
@@ -43,9 +35,6 @@ namespace UnityEngine
                         if (c.frame != frameCount)
                             c.Step();
             Each("LateUpdate");
-            foreach (KeyValuePair<double, Object> p in later.ToArray())
-                if (Time.now >= p.Key - 1e-6 && later.Remove(p))
-                    Object.Destroy(p.Value);
             Camera.RenderAll();
             Input.EndFrame();
             objects.RemoveAll(g => g.dead);
@@ -80,11 +69,10 @@ namespace UnityEngine
             }
             objects.Clear();
             behaviours.Clear();
-            later.Clear();
             scenes.Clear();
             loads.Clear();
             building = frameCount = 0;
-            Time.now = Time.unscaledNow = 0;
+            Time.now = 0;
             Time.timeScale = 1;
             Input.EndFrame();
             Input.Reset();
@@ -150,31 +138,25 @@ namespace UnityEngine
     public static class Time
     {
         internal const float Step = 1f / 30f;
-        internal static double now, unscaledNow;
+        internal static double now;
         public static float timeScale = 1;
 
         public static float deltaTime => Step * timeScale;
         public static float unscaledDeltaTime => Step;
-        public static float fixedDeltaTime => Step;
-        public static float time => (float)now;
-        public static float unscaledTime => (float)unscaledNow;
     }
 
     public static class Input
     {
-        static bool held, pressed, released;
+        static bool held, pressed;
         static float scroll;
         static List<KeyCode> keys = new List<KeyCode>();
 
         public static Vector3 mousePosition { get; private set; }
         public static Vector2 mouseScrollDelta => new Vector2(0, scroll);
-        public static int touchCount => 0;
 
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && pressed;
-        public static bool GetMouseButtonUp(int button) => button == 0 && released;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
 
         public static void SetPointer(float x, float y) => mousePosition = new Vector3(x, y, 0);
         public static void PressKey(KeyCode key) => keys.Add(key);
@@ -183,13 +165,12 @@ namespace UnityEngine
         public static void SetButton(bool down)
         {
             pressed |= down && !held;
-            released |= held && !down;
             held = down;
         }
 
         internal static void EndFrame()
         {
-            pressed = released = false;
+            pressed = false;
             scroll = 0;
             keys.Clear();
         }
@@ -201,13 +182,12 @@ namespace UnityEngine
         }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal int scene;
         public bool allowSceneActivation = true;
 
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0.9f;
     }
 }
 

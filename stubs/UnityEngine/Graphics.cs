@@ -7,7 +7,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 
     public class Texture : Object
@@ -145,10 +145,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
-
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; }
+        public Material(Shader shader) { }
     }
 
     public class Sprite : Object { }
@@ -157,11 +154,9 @@ namespace UnityEngine
     {
         Vector3[] v = new Vector3[0];
         Color[] c = new Color[0];
-        int[] t = new int[0];
 
         public Vector3[] vertices { get { return (Vector3[])v.Clone(); } set { v = (Vector3[])value.Clone(); } }
         public Color[] colors { get { return (Color[])c.Clone(); } set { c = (Color[])value.Clone(); } }
-        public int[] triangles { get { return (int[])t.Clone(); } set { t = (int[])value.Clone(); } }
     }
 
     public class MeshFilter : Component
@@ -172,7 +167,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material material;
-        public bool enabled = true;
     }
 
     public class MeshRenderer : Renderer { }
@@ -193,15 +187,11 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 point;
         public float distance;
-
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity); }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();
             foreach (BoxCollider b in Object.FindObjectsOfType<BoxCollider>())
@@ -211,7 +201,7 @@ namespace UnityEngine
                 Vector3 o = inv * (ray.origin - tr.position), d = inv * ray.direction;
                 Vector3 lo = Vector3.Scale(b.center - b.size * 0.5f, tr.lossyScale), hi = Vector3.Scale(b.center + b.size * 0.5f, tr.lossyScale);
                 float[] oo = { o.x, o.y, o.z }, dd = { d.x, d.y, d.z }, ll = { lo.x, lo.y, lo.z }, hh = { hi.x, hi.y, hi.z };
-                float near = float.NegativeInfinity, far = b.enabled ? maxDistance : -1;
+                float near = float.NegativeInfinity, far = b.enabled ? Mathf.Infinity : -1;
                 for (int k = 0; k < 3; k++)
                 {
                     float t1 = (ll[k] - oo[k]) / dd[k], t2 = (hh[k] - oo[k]) / dd[k];

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+    public enum RuntimePlatform { Android = 11 }
 
     public static class Debug
     {
@@ -23,20 +23,18 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write(message, false); }
-        public static void LogWarning(object message) { Write(message, false); }
         public static void LogError(object message) { Write(message, true); }
         public static void LogException(Exception exception) { Write(exception, true); }
     }
 
     public static class Application
     {
-        static string data, cache, streaming;
+        static string data, cache;
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
         public static string persistentDataPath { get { return Made(data ?? Path.Combine(Directory.GetCurrentDirectory(), ".voxel", "data")); } set { data = value; } }
         public static string temporaryCachePath { get { return Made(cache ?? Path.Combine(Directory.GetCurrentDirectory(), ".voxel", "cache")); } set { cache = value; } }
-        public static string streamingAssetsPath { get { return Made(streaming ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets")); } set { streaming = value; } }
+        public static string streamingAssetsPath { get { return Made(Path.Combine(AppContext.BaseDirectory, "StreamingAssets")); } }
 
         static string Made(string path)
         {
@@ -45,7 +43,7 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-        internal static void Reset() { data = cache = streaming = null; }
+        internal static void Reset() { data = cache = null; }
     }
 
     public static class Screen
@@ -57,7 +55,7 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static bool supportsImageEffects { get; set; } = true;
+        public static bool supportsImageEffects { get { return true; } }
         public static string deviceModel { get; set; } = "Android device";
     }
 
@@ -70,7 +68,6 @@ namespace UnityEngine
             Screen.width = 1080;
             Screen.height = 1920;
             Screen.dpi = 440;
-            SystemInfo.supportsImageEffects = true;
             SystemInfo.deviceModel = "Android device";
             RenderTexture.active = null;
             Shader.globals.Clear();
@@ -176,7 +173,7 @@ namespace UnityEngine
         public static void UnloadUnusedAssets() { }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         static readonly List<Task> running = new List<Task>();
@@ -225,6 +222,7 @@ namespace UnityEngine
             done = true;
         }
 
+        // Each new request gets up to 2 s of real time before the next frame, as a quick network would; a slower one ends later in game time.
         internal static void Settle()
         {
             Task[] all;
@@ -233,7 +231,7 @@ namespace UnityEngine
                 all = running.ToArray();
                 running.Clear();
             }
-            Task.WaitAll(all);
+            Task.WaitAll(all, 2000);
         }
 
         internal static string Decode(byte[] b) { return Encoding.UTF8.GetString(b).TrimStart('\uFEFF'); }

@@ -11,7 +11,7 @@ public class Transform : Component, IEnumerable
     internal Vector3 lp, ls = Vector3.one;
     internal Quaternion lr = Quaternion.identity;
 
-    public Transform parent { get => parentT; set => SetParent(value, true); }
+    public Transform parent => parentT;
     public Transform root => parentT ? parentT.root : this;
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
@@ -44,15 +44,11 @@ public class Transform : Component, IEnumerable
     public Vector3 lossyScale => parentT ? Vector3.Scale(parentT.lossyScale, ls) : ls;
     public Vector3 position { get => parentT ? parentT.TransformPoint(lp) : lp; set => lp = parentT ? parentT.InverseTransformPoint(value) : value; }
     public Quaternion rotation { get => parentT ? parentT.rotation * lr : lr; set => lr = parentT ? Quaternion.Inverse(parentT.rotation) * value : value; }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-    public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
+    public Vector3 eulerAngles => rotation.eulerAngles;
+    public Vector3 localEulerAngles => lr.eulerAngles;
     public Vector3 forward => rotation * Vector3.forward;
-    public Vector3 right => rotation * Vector3.right;
-    public Vector3 up => rotation * Vector3.up;
 
     public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
-    public void LookAt(Transform target) => LookAt(target.position);
-    public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
 
     public void RotateAround(Vector3 point, Vector3 axis, float angle)
     {

@@ -13,8 +13,6 @@ namespace UnityEngine.Events
         internal List<D> calls = new List<D>();
 
         public void AddListener(D call) { calls.Add(call); }
-        public void RemoveListener(D call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
 
         public object Clone()
         {
@@ -37,17 +35,13 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
-    public class Selectable : MonoBehaviour
+    public class Button : MonoBehaviour
     {
         public bool interactable = true;
-    }
-
-    public class Button : Selectable
-    {
         public UnityEvent onClick = new UnityEvent();
     }
 
-    public class Toggle : Selectable
+    public class Toggle : MonoBehaviour
     {
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
         bool on;
@@ -101,22 +95,18 @@ namespace UnityEngine.UI
         public void SetAllTogglesOff() { TurnOthersOff(null); }
     }
 
-    public class Graphic : MonoBehaviour
+    public class Image : MonoBehaviour
     {
         public Color color = Color.white;
-    }
-
-    public class Image : Graphic
-    {
         public Sprite sprite;
     }
 
-    public class RawImage : Graphic
+    public class RawImage : MonoBehaviour
     {
         public Texture texture;
     }
 
-    public class Text : Graphic
+    public class Text : MonoBehaviour
     {
         public string text = "";
     }
@@ -129,15 +119,13 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public class Animator : Behaviour
     {
         public string playedState;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { playedState = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime) { playedState = stateName; }
     }
 
     public class AudioClip : Object { }
@@ -145,11 +133,9 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool isPlaying;
 
         public void Play()
         {
-            isPlaying = true;
             Debug.Log("AudioSource.Play " + (clip != null ? clip.name : "null"));
         }
     }
