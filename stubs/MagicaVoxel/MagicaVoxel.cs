@@ -38,7 +38,6 @@ public static class MVImporter
         MVMainChunk chunk = new MVMainChunk();
         bool hasSize = false;
         bool hasVoxels = false;
-        bool hasPalette = false;
         using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
         {
             if (Encoding.ASCII.GetString(reader.ReadBytes(4)) != "VOX ")
@@ -80,26 +79,8 @@ public static class MVImporter
                         byte[] c = reader.ReadBytes(4);
                         chunk.palatte[(i + 1) % 256] = new Color(c[0] / 255f, c[1] / 255f, c[2] / 255f, c[3] / 255f);
                     }
-                    hasPalette = true;
                 }
                 reader.BaseStream.Position = end;
-            }
-        }
-        if (!hasPalette)
-        {
-            // Default: a 6 x 6 x 6 colour cube for indices 1..216, then a grey ramp.
-            for (int i = 1; i < 256; i++)
-            {
-                int j = i - 1;
-                if (j < 216)
-                {
-                    chunk.palatte[i] = new Color(1f - (j % 6) / 5f, 1f - (j / 6 % 6) / 5f, 1f - (j / 36) / 5f, 1f);
-                }
-                else
-                {
-                    float g = (255 - i) / 40f;
-                    chunk.palatte[i] = new Color(g, g, g, 1f);
-                }
             }
         }
         return chunk;
@@ -162,7 +143,7 @@ public class MVVoxModel : MonoBehaviour
         mesh.colors = colors;
         go.AddComponent<MeshFilter>().mesh = mesh;
         go.AddComponent<MeshRenderer>().material = voxMaterial;
-        go.AddComponent<BoxCollider>().size = Vector3.one;
+        go.AddComponent<BoxCollider>();
         go.AddComponent<MVVoxModelVoxel>().voxel = voxel;
     }
 }
