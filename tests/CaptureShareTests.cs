@@ -183,9 +183,10 @@ public class CaptureShareTests : MainTest
     public void Replay_BatchesMoreThan120VoxelsIntoAtMost120Frames()
     {
         StartGame();
-        Open("Cube", Voxels("Cube", v => true));
+        IAPManager.instance.MakeSubscriber();
+        Open("House", Voxels("House", v => true));
         Replay();
-        Assert.True(Logged("Video: 96 frames written"));
+        Assert.True(Logged("Video: 113 frames written"));
         Assert.All(Object.FindObjectsOfType<MVVoxModel>()[0].transform.Cast<Transform>(), t => Assert.True(t.gameObject.activeSelf));
     }
 

@@ -27,7 +27,7 @@ public class PaintTests : MainTest
         Assert.False(Palette("5/Label").activeSelf);
         Assert.True(Painted(2, 0, 4) && Painted(2, 2, 1));
         Assert.False(Painted(2, 0, 5));
-        Assert.Equal(34, MVImporter.colorCountArray[2]);
+        Assert.Equal(26, MVImporter.colorCountArray[2]);
         Assert.Equal(984, Gc.bottomContent.GetComponent<RectTransform>().sizeDelta.x);
         RunUntil(() => Gc.tutorialPanel.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("tutalShowed"));
@@ -55,16 +55,16 @@ public class PaintTests : MainTest
         Assert.Equal(1f, Alpha(0, 0, 1));
         Tap(0, 0, 0);
         Assert.True(Painted(0, 0, 0));
-        Assert.Equal(49, MVImporter.colorCountArray[1]);
+        Assert.Equal(40, MVImporter.colorCountArray[1]);
         Assert.Contains(Gc.pooler.transform.Cast<Transform>(), t => t.gameObject.activeSelf);
         Tap(0, 0, 1);
         Assert.False(Painted(0, 0, 1));
-        Assert.Equal(50, MVImporter.colorCountArray[2]);
+        Assert.Equal(41, MVImporter.colorCountArray[2]);
         Assert.True(Logged("AudioSource.Play Wrong"));
         Do("press PaletteContent/Erase(Clone)");
         Tap(0, 0, 0);
         Assert.False(Painted(0, 0, 0));
-        Assert.Equal(50, MVImporter.colorCountArray[1]);
+        Assert.Equal(41, MVImporter.colorCountArray[1]);
     }
 
     [Fact]
@@ -110,7 +110,7 @@ public class PaintTests : MainTest
     public void OkButton_ShowsOnlyAboveTwentyPercentPainted()
     {
         StartGame();
-        Open("Cube", Voxels("Cube", v => v.y > 0).Take(24).ToArray());
+        Open("Cube", Voxels("Cube", v => v.y > 0).Take(18).ToArray());
         Do("press PaletteContent/1");
         Tap(0, 0, 0);
         Assert.Null(Host.Find("OKButton"));
