@@ -79,8 +79,11 @@ public class CaptureController : MonoBehaviour
         }
 
         //  Create new material.
-        curMaterial = new Material(curShader);
-        curMaterial.hideFlags = HideFlags.HideAndDontSave;
+        if (curShader)
+        {
+            curMaterial = new Material(curShader);
+            curMaterial.hideFlags = HideFlags.HideAndDontSave;
+        }
 
         //  If the shader is null or not support post process.
         if (!curShader || !curShader.isSupported)
@@ -96,6 +99,10 @@ public class CaptureController : MonoBehaviour
 
     public void BeginCapture(string filename)
     {
+        if (videoUtility != null)
+        {
+            videoUtility.Dispose();
+        }
         videoUtility = new AndroidJavaObject("com.prinelia.imagetovideo.VideoUtils");
 
         if (videoUtility == null)
@@ -141,12 +148,12 @@ public class CaptureController : MonoBehaviour
                 this.captureStillImage = false;
             }
 
+            //  Every frame is drawn to dest through the effect material.
+            Graphics.Blit(sourceTexture, destTexture, material);
+
             //  If active capture is lighted.
             if (activeCapture)
             {
-                //  Run the screen shot.
-                Graphics.Blit(sourceTexture, destTexture, material);
-
                 // The frame pushed to the video is read from the unprocessed source texture.
                 CaptureBufferNative(sourceTexture, destTexture);
 
@@ -246,6 +253,7 @@ public class CaptureController : MonoBehaviour
 
         RenderTexture.active = currentActiveRT;
         selfCamera.targetTexture = renderTexture;
+        Destroy(renderTex);
 
         return captureTex;
     }

@@ -88,6 +88,10 @@ public class GobalController : MonoBehaviour
 
     private IEnumerator CheckUrl(List<ItemInfo> netList)
     {
+        if (netList.Count == 0)
+        {
+            yield break;
+        }
         WWW www = new WWW(netList[0].thumbnaiUrl);
 
         float timer = 0f;
@@ -119,7 +123,7 @@ public class GobalController : MonoBehaviour
             Debug.LogError("当前加载网络成功");
             for (int i = 0; i < netList.Count; i++)
             {
-                dic.Add(netList[i].RawName, netList[i]);
+                dic[netList[i].RawName] = netList[i];
             }
         }
     }
@@ -207,6 +211,12 @@ public class GobalController : MonoBehaviour
         WWW www = new WWW(url);
         yield return www;
         var dict = Json.Deserialize(www.text) as Dictionary<string, object>;
+        www.Dispose();
+        if (dict == null)
+        {
+            // A failed or unreadable page ends the walk as the last page would.
+            dict = new Dictionary<string, object> { { Jsonkey.page, new List<object>() }, { Jsonkey.endCursor, lastCursor } };
+        }
         JsonInfo jsonInfo = new JsonInfo();
         List<object> listInfo = dict[Jsonkey.page] as List<object>;
         currentCursor = dict[Jsonkey.endCursor] as string;
@@ -255,7 +265,7 @@ public class GobalController : MonoBehaviour
         else
         {
             lastCursor = currentCursor;
-            StartCoroutine(GetJsonToListInfo(Jsonkey.headUrl + dict[Jsonkey.endCursor] + Jsonkey.endUrl, () => { LoadingController.instance.Skip(); }));
+            StartCoroutine(GetJsonToListInfo(Jsonkey.headUrl + dict[Jsonkey.endCursor] + Jsonkey.endUrl, OnComplete));
         }
     }
 
@@ -339,6 +349,7 @@ public class GobalController : MonoBehaviour
                 }
             }
         }
+        www.Dispose();
     }
 
     private static bool IsPlainFileName(string name)
@@ -390,7 +401,7 @@ public class GobalController : MonoBehaviour
                     completed(true);
                 }
             }
-            else
+            else if (completed != null)
             {
                 completed(false);
             }
@@ -445,7 +456,8 @@ public class GobalController : MonoBehaviour
         {
             info.persistentModelLocalUrl = SavePath;
             selectedInfo = info;
-            onLoadComplete(true);
+            if (onLoadComplete != null)
+                onLoadComplete(true);
             yield break;
         }
         if (info.isInStreamingAsset)
@@ -461,11 +473,13 @@ public class GobalController : MonoBehaviour
                 File.WriteAllBytes(SavePath, www.bytes);
                 info.persistentModelLocalUrl = SavePath;
                 selectedInfo = info;
-                onLoadComplete(true);
+                if (onLoadComplete != null)
+                    onLoadComplete(true);
             }
             else
             {
-                onLoadComplete(false);
+                if (onLoadComplete != null)
+                    onLoadComplete(false);
                 Debug.LogError(www.error);
             }
         }
@@ -492,7 +506,8 @@ public class GobalController : MonoBehaviour
 
             if (failed || !string.IsNullOrEmpty(www.error))
             {
-                onLoadComplete(false);
+                if (onLoadComplete != null)
+                    onLoadComplete(false);
                 www.Dispose();
                 yield break;
             }

@@ -55,6 +55,7 @@ public class HeaderBanner : MonoBehaviour
         {
             thunbnail.texture = www.texture;
         }
+        www.Dispose();
     }
 
     private IEnumerator LoadNetUrl(string imagePath)
@@ -68,6 +69,7 @@ public class HeaderBanner : MonoBehaviour
         }
         else
         {
+            www.Dispose();
             // Network failure retries every 5 seconds with no limit, as long as this object lives.
             yield return new WaitForSeconds(5);
             StartCoroutine(LoadNetUrl(imagePath));
@@ -82,6 +84,7 @@ public class HeaderBanner : MonoBehaviour
     {
         if (!pause && clickBannerVideo)
         {
+            clickBannerVideo = false;
             HandleWatchRewardVideoComplete();
         }
     }
@@ -104,6 +107,7 @@ public class HeaderBanner : MonoBehaviour
         }
         else
         {
+            GobalController.instance.BanClick = false;
             watchButton.interactable = true;
         }
     }

@@ -383,7 +383,7 @@ public class HomeController : MonoBehaviour
         }
 
 
-        if(_info.giftId == 1)
+        if(_info != null && _info.giftId == 1)
         {
             OpenRewardVedioDilog(_info, _tex, _obj);
         }

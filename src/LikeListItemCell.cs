@@ -52,7 +52,7 @@ public class LikeListItemCell : ListItemBase
             return;
         }
 
-        Load(cur_thumbnailUrl);
+        Load(cur_thumbnailUrl, false);
     }
 
     IEnumerator LoadLocalImg(string imagePath)
@@ -61,7 +61,7 @@ public class LikeListItemCell : ListItemBase
         WWW www = new WWW(imagePath);
 
         yield return www;
-        if (string.IsNullOrEmpty(www.error))
+        if (string.IsNullOrEmpty(www.error) && _CurrentRequestedURL == imagePath)
         {
             www.LoadImageIntoTexture(_RecycledTexture);
             rawImage.texture = _RecycledTexture;
@@ -218,5 +218,6 @@ public class LikeListItemCell : ListItemBase
         // Downloads may still complete after destruction; this flag turns their callbacks into
         // cancellations.
         _DestroyPending = true;
+        Destroy(_RecycledTexture);
     }
 }

@@ -84,7 +84,7 @@ public class ListItemCell : ListItemBase
         {
          WWW www = new WWW(imagePath);
 		yield return www;
-		if (string.IsNullOrEmpty(www.error))
+		if (string.IsNullOrEmpty(www.error) && _CurrentRequestedURL == imagePath)
 		{
 			//加载到RawImage
             www.LoadImageIntoTexture (_RecycledTexture);
@@ -252,6 +252,7 @@ public class ListItemCell : ListItemBase
             // This only marks the cell. Pending requests still run their callbacks, which check
             // this flag before touching the UI.
             _DestroyPending = true; // 抑制了错误/完成回调的执行，因为对象已被回收/销毁
+            Destroy(_RecycledTexture);
 
         }
         public void OnClickWatchRewardVideo()

@@ -45,7 +45,16 @@ public class ResourceUtil : MonoBehaviour {
 			likeList.Insert(0,likeName);
 		}
 		string _jsonFilePath = Path.Combine(Application.persistentDataPath,".like");
-		File.WriteAllLines(_jsonFilePath, likeList.ToArray());
+		// Liked names of items not listed yet (the remote list not loaded) are kept.
+		List<string> _lines = new List<string>(likeList);
+		if(File.Exists(_jsonFilePath)){
+			foreach (string _name in File.ReadAllLines(_jsonFilePath)) {
+				if(_lines.IndexOf(_name)==-1 && itemList.Find(_item=>_item.RawName==_name)==null){
+					_lines.Add(_name);
+				}
+			}
+		}
+		File.WriteAllLines(_jsonFilePath, _lines.ToArray());
 	}
 
 	/// <summary>
@@ -143,13 +152,16 @@ public class ResourceUtil : MonoBehaviour {
 		string _lastJson = Path.Combine (Application.temporaryCachePath, ".lastRemoteJson");
 
 		if(!string.IsNullOrEmpty(www.error)){
-			if(File.Exists(_lastJson)){
+			www.Dispose();
+			// The cache serves only the first page; a further page would add its items again.
+			if(string.IsNullOrEmpty(lastCursor) && File.Exists(_lastJson)){
 				_jsonData = File.ReadAllText (_lastJson);
 			}else{
 				yield break;
 			}
 		}else{ 
 			_jsonData = www.text;
+			www.Dispose();
 			File.WriteAllText (_lastJson, _jsonData);
 		}
 

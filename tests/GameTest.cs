@@ -78,6 +78,12 @@ public abstract class GameTest : IDisposable
         return Engine.Log.Any(l => l.Contains(text));
     }
 
+    // Exceptions logged so far: the engine logs a throwing message or coroutine step and goes on.
+    protected static int Errors
+    {
+        get { return Engine.Log.Count(l => l.Contains("Exception")); }
+    }
+
     protected string Data(string path)
     {
         return Path.Combine(root, "data", path);

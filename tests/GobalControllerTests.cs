@@ -12,8 +12,9 @@ public class GobalControllerTests : HomeTest
         StartGame();
         PlayerPrefs.DeleteAll();
         GobalController g = GobalController.instance;
-        g.StartCoroutine(g.GetJsonToListInfo(Jsonkey.headUrl + "&pageSize=1&platform=Android"));
-        RunUntil(() => File.Exists(Data("gp.txt")));
+        int completed = 0;
+        g.StartCoroutine(g.GetJsonToListInfo(Jsonkey.headUrl + "&pageSize=1&platform=Android", () => completed++));
+        RunUntil(() => completed == 1);
         Assert.Equal("Rocket,Castle,Duck", string.Join(",", GobalController.NetList.Select(i => i.RawName)));
         Assert.Equal(Cache("Thumbnail/Duck"), GobalController.NetList[2].thumbnailLocalUrl);
         Assert.Equal(Data("Model/Duck"), GobalController.NetList[2].persistentModelLocalUrl);
@@ -25,6 +26,24 @@ public class GobalControllerTests : HomeTest
         Assert.Equal(10, g.FirstStart);
         Assert.Equal(0, g.NeedRefreshNet);
         Assert.Equal(DateTime.Today.ToShortDateString(), PlayerPrefs.GetString("lastShowedDate"));
+        // Fetched again, the same names replace their entries.
+        int errors = Errors;
+        g.StartCoroutine(g.GetJsonToListInfo(Jsonkey.headUrl + "&pageSize=1&platform=Android", () => completed++));
+        RunUntil(() => completed == 2);
+        Assert.Equal(errors, Errors);
+    }
+
+    [Fact]
+    public void GetJsonToListInfoWithoutTheServerCompletesFromTheBundledList()
+    {
+        StartGame(false);
+        GobalController g = GobalController.instance;
+        bool completed = false;
+        int errors = Errors;
+        g.StartCoroutine(g.GetJsonToListInfo(Jsonkey.headUrl + Jsonkey.endUrl, () => completed = true));
+        RunUntil(() => completed);
+        Assert.Equal(errors, Errors);
+        Assert.Equal(3, File.ReadAllLines(Data("gp.txt")).Length);
     }
 
     [Fact]

@@ -64,6 +64,10 @@ public class StartupAndCatalogueTests : HomeTest
         Assert.Equal("Rocket,Castle,Duck,Cube,House,Tree", Names("AllList"));
         Do("wait 0.2");
         Assert.Equal(64, Cell("Duck").rawImage.texture.width);
+        // Offline, a further page does not add the first page's cache again.
+        ResourceUtil.instance.LoadRemoteFileList();
+        Do("wait 0.2");
+        Assert.Equal(6, ResourceUtil.instance.itemList.Count);
         // Online again: a further request starts after the last cursor, so nothing is added twice.
         Restart();
         ResourceUtil.instance.LoadRemoteFileList();
@@ -101,6 +105,12 @@ public class StartupAndCatalogueTests : HomeTest
         Do("wait 1");
         Assert.False(Shown("TimeOutWarning") || InMain());
         Assert.False(File.Exists(Data("Model/Rocket")));
+        // A cell rebound before its bundled picture loads keeps the placeholder while the new one fails.
+        ListItemCell cell = Cell("Cube");
+        cell.SetItemInfo(Item("Cube"));
+        cell.SetItemInfo(Item("Rocket"));
+        Do("wait 0.2");
+        Assert.Same(cell.placeHolderTexture, cell.rawImage.texture);
     }
 
     [Fact]

@@ -78,10 +78,18 @@ public class UnlockAndStoreTests : HomeTest
         Assert.NotNull(GameObject.Find("BannerThumb").GetComponent<RawImage>().texture);
         Do("press BannerWatch");
         Assert.True(Shown("NetWarning"));
-        GPAdsManager.MakeRewardedAdAvailable(true);
+        GPAdsManager.MakeRewardedAdAvailable(false);
         Do("press BannerWatch");
+        Assert.False(GobalController.instance.BanClick || PlayerPrefs.HasKey("DuckUnLocked"));
+        GPAdsManager.MakeRewardedAdAvailable(true);
+        Host.Press("BannerWatch");
         Assert.True(PlayerPrefs.HasKey("DuckUnLocked"));
         Assert.Null(ResourceUtil.instance._bannerItemInfo);
+        // Backgrounded again while the picture loads: the reward is not handled twice.
+        int errors = Errors;
+        Engine.Pause(true);
+        Engine.Pause(false);
+        Assert.Equal(errors, Errors);
         RunUntil(InMain);
         Assert.NotNull(GameObject.Find("Duck"));
     }
@@ -89,8 +97,8 @@ public class UnlockAndStoreTests : HomeTest
     [Fact]
     public void LikedPictureShowsInLikeListOpensAndIsDeleted()
     {
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, ".like"), "Cube\n");
-        Home();
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, ".like"), "Cube\nRocket\n");
+        StartGame(false);
         Do("press LikeTab");
         Assert.Equal("Cube", Names("LikeList"));
         Do("press LikeList/0");
@@ -100,8 +108,14 @@ public class UnlockAndStoreTests : HomeTest
         Assert.True(File.Exists(Data(".pad/Cube.dat")) && File.Exists(Data("Thumbnail/Cube")));
         Do("press LikeList/0/Delete");
         Assert.Equal("", Names("LikeList"));
-        Assert.Equal("", File.ReadAllText(Data(".like")));
+        Assert.Equal(new[] { "Rocket" }, File.ReadAllLines(Data(".like")));
         Assert.False(File.Exists(Data(".pad/Cube.dat")) || File.Exists(Data("Thumbnail/Cube")));
+        // Online, the liked remote picture is listed and, its cached copy gone, downloaded.
+        Restart();
+        File.Delete(Cache("Thumbnail/Rocket"));
+        Do("press LikeTab");
+        Assert.Equal("Rocket", Names("LikeList"));
+        RunUntil(() => ((LikeListItemCell)Cells("LikeList")[0]).rawImage.texture.width == 64);
     }
 
     [Fact]

@@ -82,6 +82,8 @@ namespace UnityEngine
         public void CallStatic(string methodName, params object[] args) { Invoke(methodName, true, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return As<T>(Invoke(methodName, true, args)); }
 
+        public void Dispose() { }
+
         public T GetStatic<T>(string fieldName)
         {
             FieldInfo f = type.GetField(fieldName, BindingFlags.Public | BindingFlags.Static);
