@@ -91,9 +91,9 @@ public class HeaderBanner : MonoBehaviour
 
     private void HandleWatchRewardVideoComplete()
     {
-        // Unlock only if the ad was watched to the end; otherwise re-enable the button so the user
-        // can retry.
-        if (GPAdsManager._isCompleteWatchAds)
+        // Unlock only if the ad was watched to the end and a featured item is left; otherwise
+        // re-enable the button so the user can retry.
+        if (GPAdsManager._isCompleteWatchAds && ResourceUtil.instance._bannerItemInfo != null)
         {
             PlayerPrefs.SetInt(ResourceUtil.instance._bannerItemInfo.RawName + "UnLocked", 0);
             GobalController.instance.selectedInfo = ResourceUtil.instance._bannerItemInfo;

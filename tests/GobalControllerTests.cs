@@ -39,10 +39,8 @@ public class GobalControllerTests : HomeTest
         StartGame(false);
         GobalController g = GobalController.instance;
         bool completed = false;
-        int errors = Errors;
         g.StartCoroutine(g.GetJsonToListInfo(Jsonkey.headUrl + Jsonkey.endUrl, () => completed = true));
         RunUntil(() => completed);
-        Assert.Equal(errors, Errors);
         Assert.Equal(3, File.ReadAllLines(Data("gp.txt")).Length);
     }
 

@@ -90,8 +90,14 @@ public class UnlockAndStoreTests : HomeTest
         Engine.Pause(true);
         Engine.Pause(false);
         Assert.Equal(errors, Errors);
+        Assert.True(GobalController.instance.BanClick && Shown("Loading"));
         RunUntil(InMain);
         Assert.NotNull(GameObject.Find("Duck"));
+        // Home again with no featured picture left: a watched ad unlocks nothing and frees the clicks.
+        Do("press BackButton");
+        GPAdsManager.MakeRewardedAdAvailable(true);
+        Do("press BannerWatch");
+        Assert.False(GobalController.instance.BanClick);
     }
 
     [Fact]
