@@ -59,13 +59,13 @@ public class CaptureController : MonoBehaviour
     {
         // Height keeps the screen aspect at width 512, e.g. a 1080x1920 screen gives 512*1920/1080
         // = 910.
-        int height = (int)((float)width * (float)Screen.height / (float)Screen.width);
+        int height = (int)((float)width * Screen.height / Screen.width);
 
         // The camera renders to this texture; the square frames read from it assume it is at least
         // as tall as wide.
         renderTexture = new RenderTexture(width, height, 24, RenderTextureFormat.ARGB32);
 
-        selfCamera = GetComponent<Camera>() as Camera;
+        selfCamera = GetComponent<Camera>();
 
         selfCamera.targetTexture = renderTexture;
 
@@ -230,7 +230,7 @@ public class CaptureController : MonoBehaviour
     {
         int width = size;
         // Height follows the screen aspect at the requested size, as in Awake.
-        int height = (int)((float)width * (float)Screen.height / (float)Screen.width);
+        int height = (int)((float)width * Screen.height / Screen.width);
 
 
 

@@ -637,7 +637,7 @@ public class GameController : MonoBehaviour
 		float unPaintedPercent = 1.0f - paintedPercent;
 		// Example: with paintedPercent 0.2, 1000 voxels and 750 unpainted, 0.75 < 0.8 gives true.
 		// When totalVoxelCount is 0 the division gives NaN or infinity and the test is false.
-		if ((float)allUnPainted / (float)totalVoxelCount < unPaintedPercent)
+		if ((float)allUnPainted / totalVoxelCount < unPaintedPercent)
 		{
 			return true;
 		}
@@ -657,7 +657,7 @@ public class GameController : MonoBehaviour
 		}
 
 		double unPaintedPercent = 1.0 - paintedPercent;
-		if ((double)allUnPainted / (double)totalVoxelCount < unPaintedPercent)
+		if ((double)allUnPainted / totalVoxelCount < unPaintedPercent)
 		{
 			return true;
 		}
@@ -1129,7 +1129,7 @@ public class GameController : MonoBehaviour
 			targetFrame = maxFrame;
 			// Batches voxels so the replay never exceeds maxFrame frames. Example: 250 painted
 			// voxels give ceil(250 / 120) = 3 per frame, so all of them fit in 84 frames.
-			perframeCount = (int)Mathf.Ceil((float)currentPaintedVoxelList.Count / (float)targetFrame);
+			perframeCount = (int)Mathf.Ceil((float)currentPaintedVoxelList.Count / targetFrame);
 		}
 		else
 		{

@@ -24,8 +24,8 @@ namespace PrineLia
             }
             // Diagonal in inches: 1080 by 1920 at 440 dpi gives about 2.45 by 4.36, so 5.0, a
             // phone. Zero dpi gives infinity, a tablet.
-            float _w = (float)Screen.width / Screen.dpi;
-            float _h = (float)Screen.height / Screen.dpi;
+            float _w = Screen.width / Screen.dpi;
+            float _h = Screen.height / Screen.dpi;
             float _s = Mathf.Sqrt(_w * _w + _h * _h);
 
             if (_s > 6.5f)
