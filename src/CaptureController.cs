@@ -228,17 +228,16 @@ public class CaptureController : MonoBehaviour
 
     public Texture2D CaptureHDTexture(int size)
     {
-        int width = size;
         // Height follows the screen aspect at the requested size, as in Awake.
-        int height = (int)((float)width * Screen.height / Screen.width);
+        int height = (int)((float)size * Screen.height / Screen.width);
 
 
 
         RenderTexture currentActiveRT = RenderTexture.active;
 
 
-        Texture2D captureTex = new Texture2D(width, width);
-        RenderTexture renderTex = new RenderTexture(width, height, 32, RenderTextureFormat.ARGB32);
+        Texture2D captureTex = new Texture2D(size, size);
+        RenderTexture renderTex = new RenderTexture(size, height, 32, RenderTextureFormat.ARGB32);
 
         selfCamera.backgroundColor = mainCamera.backgroundColor;
         // The camera is pointed at a temporary texture for this one render, then restored to the
@@ -248,7 +247,7 @@ public class CaptureController : MonoBehaviour
         selfCamera.Render();
         int partY = (renderTex.height - renderTex.width) / 2;
         // Crops a centered square of size by size, matching the still and video frames.
-        captureTex.ReadPixels(new Rect(0, partY, width, width), 0, 0);
+        captureTex.ReadPixels(new Rect(0, partY, size, size), 0, 0);
         captureTex.Apply();
 
         RenderTexture.active = currentActiveRT;

@@ -999,8 +999,7 @@ public class GameController : MonoBehaviour
 					{ "Tag", "OnClickFacebook" }
 			});
 
-		string origin = capturedVideoPath;
-		jo.CallStatic("shareToFacebook", context, origin);
+		jo.CallStatic("shareToFacebook", context, capturedVideoPath);
 	}
 
 	public void OnClickInstagram(int type)
@@ -1014,8 +1013,7 @@ public class GameController : MonoBehaviour
 					{ "Tag", "OnClickInstagram" }
 			});
 
-		string origin = path;
-		jo.CallStatic("shareToIns", context, origin);
+		jo.CallStatic("shareToIns", context, path);
 	}
 
 	public void OnClickShare(int type)
@@ -1029,8 +1027,7 @@ public class GameController : MonoBehaviour
 					{ "Tag", "OnClickShare" }
 			});
 
-		string origin = path;
-		jo.CallStatic("shareMore", context, origin);
+		jo.CallStatic("shareMore", context, path);
 	}
 
 	public void PlayBack()
@@ -1174,10 +1171,9 @@ public class GameController : MonoBehaviour
 			yield return new WaitForSeconds(1.0f / framerate);
 		}
 
-		Texture2D[] logoSprites = androidLogoSprite;
-		for (int i = 0; i < logoSprites.Length; i++)
+		for (int i = 0; i < androidLogoSprite.Length; i++)
 		{
-			captureCamController.WriteTextureToVideo(logoSprites[i]);
+			captureCamController.WriteTextureToVideo(androidLogoSprite[i]);
 			yield return new WaitForSeconds(1.0f / framerate);
 		}
 
@@ -1218,7 +1214,6 @@ public class GameController : MonoBehaviour
 		// current camera.
 		captureCamController.selfCamera.backgroundColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 
-		float zoomValue = minZoomValue;
 		float dist = cameraOrbit.initialDistance;
 		float yaw = -35.0f;
 		float pitch = 22f;
@@ -1226,7 +1221,7 @@ public class GameController : MonoBehaviour
 		Vector3 ret = Vector3.zero - dist * cameraOrbit.initTransformForward;
 		captureCamController.transform.rotation = Quaternion.Euler(pitch, yaw, 0.0f);
 		captureCamController.transform.position = ret;
-		captureCamController.selfCamera.fieldOfView = defaultFov - zoomValue;
+		captureCamController.selfCamera.fieldOfView = defaultFov - minZoomValue;
 
 		// Forces _TexValue to 0 for this render and stops FixedUpdate from overwriting it, then
 		// turns automatic updates back on.
@@ -1400,7 +1395,6 @@ public class GameController : MonoBehaviour
 		System.TimeSpan ts = System.DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
 		long timeStamp = System.Convert.ToInt64(ts.TotalSeconds);
 
-		string rawName = Path.GetFileNameWithoutExtension(currentFilename);
 		hdPicName = Path.Combine(GPGameHelper.GetFolderInTemp("captured"), "VoxelImage" + timeStamp + ".png");
 		File.WriteAllBytes(hdPicName, tex.EncodeToPNG());
 
@@ -1408,8 +1402,6 @@ public class GameController : MonoBehaviour
 
 		captureCamController.EnablePostImgEffect(false);
 		captureRawImg.texture = hdCaptureTexture;
-
-		tex = null;
 
 		yield return new WaitForSeconds(0.5f);
 		Animator ani = captureFrameCanvas.GetComponent<Animator>();

@@ -95,12 +95,11 @@ public class GobalController : MonoBehaviour
         WWW www = new WWW(netList[0].thumbnaiUrl);
 
         float timer = 0f;
-        float timeOut = timeOutFrame;
         bool failed = false;
 
         while (!www.isDone)
         {
-            if (timer > timeOut)
+            if (timer > timeOutFrame)
             {
                 // We have failed miserably.
                 failed = true;
@@ -137,8 +136,7 @@ public class GobalController : MonoBehaviour
     public void LoadResources()
     {
         TextAsset resource = Resources.Load("gp") as TextAsset;
-        string a = resource.text;
-        string[] lines = a.Split('|');
+        string[] lines = resource.text.Split('|');
         for (int i = 0; i < lines.Length; i++)
         {
             ItemInfo info = new ItemInfo();
@@ -291,9 +289,7 @@ public class GobalController : MonoBehaviour
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         {
-            string a = www.text;
-            string b = a.Replace("\r", string.Empty);
-            string[] lines = b.Split('\n');
+            string[] lines = www.text.Replace("\r", string.Empty).Split('\n');
             for (int i = 0; i < lines.Length - 1; i++)
             {
                 ItemInfo info = new ItemInfo();
@@ -377,15 +373,13 @@ public class GobalController : MonoBehaviour
         }
         if (info.isInStreamingAsset)
         {
-            Texture2D tmp = Resources.Load<Texture2D>("Thumbnail/" + info.RawName);
-            File.WriteAllBytes(desName, tmp.EncodeToJPG());
+            File.WriteAllBytes(desName, Resources.Load<Texture2D>("Thumbnail/" + info.RawName).EncodeToJPG());
         }
         else
         {
             if (!File.Exists(desName))
             {
-                byte[] a = File.ReadAllBytes(srcName);
-                File.WriteAllBytes(desName, a);
+                File.WriteAllBytes(desName, File.ReadAllBytes(srcName));
             }
         }
         StartCoroutine(GetModelFromUrl(info, (bool succeed) =>
@@ -462,11 +456,10 @@ public class GobalController : MonoBehaviour
         }
         if (info.isInStreamingAsset)
         {
-            WWW www = null;
             info.persistentModelLocalUrl = Path.Combine(Application.streamingAssetsPath, modelFolderName) + "/" +
                             info.RawName + ".vox";
 
-            www = new WWW(info.persistentModelLocalUrl);
+            WWW www = new WWW(info.persistentModelLocalUrl);
             yield return www;
             if (string.IsNullOrEmpty(www.error))
             {

@@ -28,10 +28,10 @@ public class HeaderBanner : MonoBehaviour
 
     public void OnClickWatchRewardVideo()
     {
-        string key = "ClickRewardVideo";
-        Dictionary<string, object> opt = new Dictionary<string, object>();
-        opt.Add("Tag", key);
-        Analytics.CustomEvent(key, opt);
+        Analytics.CustomEvent("ClickRewardVideo", new Dictionary<string, object>
+        {
+            { "Tag", "ClickRewardVideo" }
+        });
         if (GPAdsManager.IsRewardedAdsAvailable())
         {
             // Blocks other clicks and the button until the ad result is handled on resume.

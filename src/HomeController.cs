@@ -466,10 +466,10 @@ public class HomeController : MonoBehaviour
 
     public void WatchRewardVideo()
     {
-        string eventName = "ClickRewardVideo";
-        Dictionary<string, object> dictionary = new Dictionary<string, object>();
-        dictionary.Add("Tag", "ClickRewardVideo");
-        Analytics.CustomEvent(eventName, dictionary);
+        Analytics.CustomEvent("ClickRewardVideo", new Dictionary<string, object>
+        {
+            { "Tag", "ClickRewardVideo" }
+        });
 
 
         if (GPAdsManager.IsRewardedAdsAvailable())

@@ -113,10 +113,10 @@ public class LikeListItemCell : ListItemBase
             if (succeed)
             {
                 GobalController.instance.ShowAds();
-                string eventName = "EnterGameScreen";
-                Dictionary<string, object> dictionary = new Dictionary<string, object>();
-                dictionary.Add("Tag", "EnterGameScreen");
-                UnityEngine.Analytics.Analytics.CustomEvent(eventName, dictionary);
+                UnityEngine.Analytics.Analytics.CustomEvent("EnterGameScreen", new Dictionary<string, object>
+                {
+                    { "Tag", "EnterGameScreen" }
+                });
                 SceneManager.LoadSceneAsync("Main");
             }
             else

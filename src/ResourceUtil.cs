@@ -82,9 +82,7 @@ public class ResourceUtil : MonoBehaviour {
 		if (!_textAsset) {
 			return;
 		}
-		string _fileListData = _textAsset.text;
-		string _re = _fileListData.Replace ("\r", string.Empty);
-		string[] retArray = _re.Split ('\n');
+		string[] retArray = _textAsset.text.Replace ("\r", string.Empty).Split ('\n');
         for (int i = 0; i < retArray.Length; ++i) {
 			if (string.IsNullOrEmpty (retArray [i])) {
 				continue;
@@ -114,9 +112,7 @@ public class ResourceUtil : MonoBehaviour {
 		if (!_textAsset) {
 			return;
 		}
-		string _fileListData = _textAsset.text;
-		string _re = _fileListData.Replace ("\r", string.Empty);
-		string[] retArray = _re.Split ('\n');
+		string[] retArray = _textAsset.text.Replace ("\r", string.Empty).Split ('\n');
 		for (int i = 0; i < retArray.Length; ++i) {
 			if (string.IsNullOrEmpty (retArray [i])) {
 				continue;
