@@ -15,6 +15,6 @@ public class CameraLookAt : MonoBehaviour
     {
         // Each step turns Sin(angle) degrees, between -1 and 1, so it swings.
         angle += speed;
-        transform.RotateAround(Vector3.zero, new Vector3(0.0f, 1.0f, 0.0f), Mathf.Sin(angle));
+        transform.RotateAround(Vector3.zero, Vector3.up, Mathf.Sin(angle));
     }
 }

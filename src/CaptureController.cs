@@ -112,7 +112,7 @@ public class CaptureController : MonoBehaviour
         }
 
         // The encoder frame size matches the 512 square frames produced by GetRTPixels.
-        videoUtility.Call("onVideoBegin", filename, 512, 512, 256000);
+        videoUtility.Call("onVideoBegin", filename, width, width, 256000);
     }
 
     public void FinishCapture()

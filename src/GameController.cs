@@ -1212,7 +1212,7 @@ public class GameController : MonoBehaviour
 		captureCamController.stillImageCaptured = false;
 		// The thumbnail uses a fixed white background and view angle, so it does not depend on the
 		// current camera.
-		captureCamController.selfCamera.backgroundColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+		captureCamController.selfCamera.backgroundColor = Color.white;
 
 		float dist = cameraOrbit.initialDistance;
 		float yaw = -35.0f;
