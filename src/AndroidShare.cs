@@ -4,17 +4,17 @@ public class AndroidShare : MonoBehaviour {
 
 	public static void ShareToIns(){
 		// Needs this Java class in the Android build; a new object is made and released each call.
-		AndroidJavaObject jo = new AndroidJavaObject ("com.prinelia.share.ShareUtils");
-		jo.Call ("shareToIns", string.Empty);
-		jo.Dispose ();
+		AndroidJavaObject shareUtils = new AndroidJavaObject ("com.prinelia.share.ShareUtils");
+		shareUtils.Call ("shareToIns", string.Empty);
+		shareUtils.Dispose ();
         Toast.showToast("进入ins分享");
 	}
 
 
 	public static void ShareToFacebook(){
-		AndroidJavaObject jo = new AndroidJavaObject ("com.prinelia.share.ShareUtils");
-		jo.Call ("shareToFacebook", string.Empty);
-		jo.Dispose ();
+		AndroidJavaObject shareUtils = new AndroidJavaObject ("com.prinelia.share.ShareUtils");
+		shareUtils.Call ("shareToFacebook", string.Empty);
+		shareUtils.Dispose ();
         Toast.showToast("进入facebook分享");
     }
 }

@@ -84,7 +84,7 @@ public class GameController : MonoBehaviour
 	AndroidJavaClass UnityPlayer;
 	AndroidJavaObject currentActivity;
 	AndroidJavaObject context;
-	AndroidJavaObject jo;
+	AndroidJavaObject shareUtils;
 
 	int totalVoxelCount = 0;
 
@@ -182,8 +182,8 @@ public class GameController : MonoBehaviour
             }
             currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
-            jo = new AndroidJavaObject("com.prinelia.imagetovideo.ShareUtils");
-            jo.CallStatic("initShareUtils");
+            shareUtils = new AndroidJavaObject("com.prinelia.imagetovideo.ShareUtils");
+            shareUtils.CallStatic("initShareUtils");
         }
 	}
 
@@ -852,17 +852,17 @@ public class GameController : MonoBehaviour
 
 	public void OnBackHome()
 	{
-		bool flag = false;
+		bool needSave = false;
 
 		string vname = Path.GetFileNameWithoutExtension(currentFilename);
 		// Progress is saved on leaving only if something was painted or the model is already in
 		// the like list.
 		if (currentPaintedVoxelList.Count > 0 || ResourceUtil.instance.likeList.IndexOf(vname) > -1)
 		{
-			flag = true;
+			needSave = true;
 		}
 
-		if (flag)
+		if (needSave)
 		{
 			SaveLastPaintedData();
 			ResourceUtil.instance.SaveLike(vname);
@@ -999,7 +999,7 @@ public class GameController : MonoBehaviour
 					{ "Tag", "OnClickFacebook" }
 			});
 
-		jo.CallStatic("shareToFacebook", context, capturedVideoPath);
+		shareUtils.CallStatic("shareToFacebook", context, capturedVideoPath);
 	}
 
 	public void OnClickInstagram(int type)
@@ -1013,7 +1013,7 @@ public class GameController : MonoBehaviour
 					{ "Tag", "OnClickInstagram" }
 			});
 
-		jo.CallStatic("shareToIns", context, path);
+		shareUtils.CallStatic("shareToIns", context, path);
 	}
 
 	public void OnClickShare(int type)
@@ -1027,7 +1027,7 @@ public class GameController : MonoBehaviour
 					{ "Tag", "OnClickShare" }
 			});
 
-		jo.CallStatic("shareMore", context, path);
+		shareUtils.CallStatic("shareMore", context, path);
 	}
 
 	public void PlayBack()
@@ -1053,10 +1053,10 @@ public class GameController : MonoBehaviour
 	}
 	public void ResetCamera()
 	{
-		int xx = voxModel.vox.sizeX;
-		int yy = voxModel.vox.sizeY;
-		int zz = voxModel.vox.sizeZ;
-		int size = Mathf.Max(xx, Mathf.Max(yy, zz));
+		int sizeX = voxModel.vox.sizeX;
+		int sizeY = voxModel.vox.sizeY;
+		int sizeZ = voxModel.vox.sizeZ;
+		int size = Mathf.Max(sizeX, Mathf.Max(sizeY, sizeZ));
 
 		if (mainCamera)
 		{
@@ -1067,7 +1067,7 @@ public class GameController : MonoBehaviour
 			cameraOrbit.target = mainGameObject.transform;
 			// Sets the distance to 1.5 times the model's bounding-box diagonal. Example: a
 			// 20x20x20 model gives about 52.
-			float distance = 1.5f * Mathf.Sqrt(xx * xx + yy * yy + zz * zz);
+			float distance = 1.5f * Mathf.Sqrt(sizeX * sizeX + sizeY * sizeY + sizeZ * sizeZ);
 			cameraOrbit.initialDistance = distance;
 			cameraOrbit.Reset();
 

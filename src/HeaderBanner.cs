@@ -15,14 +15,14 @@ public class HeaderBanner : MonoBehaviour
     private void Start()
     {
         bool isLocal = false;
-        string localThumbnail = ResourceUtil.instance.GetThumbnailURL(ResourceUtil.instance._bannerItemInfo, ref isLocal);
+        string thumbnailUrl = ResourceUtil.instance.GetThumbnailURL(ResourceUtil.instance._bannerItemInfo, ref isLocal);
         if (isLocal)
         {
-            StartCoroutine(LoadLocalImg(localThumbnail));
+            StartCoroutine(LoadLocalImg(thumbnailUrl));
         }
         else
         {
-            StartCoroutine(LoadNetUrl(localThumbnail));
+            StartCoroutine(LoadNetUrl(thumbnailUrl));
         }
     }
 

@@ -165,7 +165,7 @@ public class HomeController : MonoBehaviour
 
     private void HandleOnTagItemLoadedHandler(ListItemBase item)
     {
-        ListItemCell e = (ListItemCell)item;
+        ListItemCell cell = (ListItemCell)item;
         if (item.Index < 0 || item.Index > ResourceUtil.instance.tagItemList.Count - 1)
         {
             item.gameObject.SetActive(false);
@@ -179,7 +179,7 @@ public class HomeController : MonoBehaviour
         {
             return;
         }
-        e.SetItemInfo(info);
+        cell.SetItemInfo(info);
     }
 
     private void HandleOnLikeItemLoadedHandler(ListItemBase item)
@@ -190,8 +190,8 @@ public class HomeController : MonoBehaviour
             return;
         }
         item.gameObject.SetActive(true);
-        LikeListItemCell e = (LikeListItemCell)item;
-        e.onRefreshList = RefreshListCallback;
+        LikeListItemCell cell = (LikeListItemCell)item;
+        cell.onRefreshList = RefreshListCallback;
 
         string name = ResourceUtil.instance.likeList[item.Index];
         ItemInfo info = ResourceUtil.instance.itemList.Find((ItemInfo _info) => { return _info.RawName == name; });
@@ -200,11 +200,11 @@ public class HomeController : MonoBehaviour
         {
             return;
         }
-        e.SetItemInfo(info);
+        cell.SetItemInfo(info);
     }
     private void HandleOnItemLoadedHandler(ListItemBase item)
     {
-        ListItemCell e = (ListItemCell)item;
+        ListItemCell cell = (ListItemCell)item;
         if (item.Index < 0 || item.Index > ResourceUtil.instance.itemList.Count - 1)
         {
             item.gameObject.SetActive(false);
@@ -212,7 +212,7 @@ public class HomeController : MonoBehaviour
         }
         item.gameObject.SetActive(true);
         ItemInfo info = ResourceUtil.instance.itemList[item.Index];
-        e.SetItemInfo(info);
+        cell.SetItemInfo(info);
     }
 
     #endregion
@@ -405,10 +405,10 @@ public class HomeController : MonoBehaviour
         Application.OpenURL("https://s3.amazonaws.com/common.files/voxel/Terms+of+Use.md");
     }
 
-    public void Loading(bool flag)
+    public void Loading(bool show)
     {
-        GobalController.instance.BanClick = flag;
-        loading.SetActive(flag);
+        GobalController.instance.BanClick = show;
+        loading.SetActive(show);
     }
 
     public void ShowTimeOutWarmming()

@@ -74,7 +74,7 @@ public class LikeListItemCell : ListItemBase
 
     /// <summary>
     /// Acts only if the name is still in likeList, so a double click does nothing. It saves the
-    /// list, deletes the cached .dat model and persistent thumbnail, then asks the owner to rebuild
+    /// list, deletes the saved .dat progress and persistent thumbnail, then asks the owner to rebuild
     /// the list.
     /// </summary>
     public void OnClickDeleteBtn()
@@ -84,11 +84,11 @@ public class LikeListItemCell : ListItemBase
             ResourceUtil.instance.likeList.Remove(_info.RawName);
             ResourceUtil.instance.SaveLike(string.Empty);
 
-            string modelPath = System.IO.Path.Combine(PrineLia.GPGameHelper.GetFolderInPersist(".pad"), _info.RawName);
-            modelPath += ".dat";
-            if (System.IO.File.Exists(modelPath))
+            string paintedDataPath = System.IO.Path.Combine(PrineLia.GPGameHelper.GetFolderInPersist(".pad"), _info.RawName);
+            paintedDataPath += ".dat";
+            if (System.IO.File.Exists(paintedDataPath))
             {
-                System.IO.File.Delete(modelPath);
+                System.IO.File.Delete(paintedDataPath);
             }
             string thumPath = System.IO.Path.Combine(PrineLia.GPGameHelper.GetFolderInPersist("Thumbnail"), _info.RawName);
 

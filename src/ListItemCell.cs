@@ -66,13 +66,13 @@ public class ListItemCell : ListItemBase
             // item's picture. If the load fails, the placeholder stays.
             rawImage.texture = placeHolderTexture;
 
-            bool isFromStreamingAssetsFolder = false;
-            string url = ResourceUtil.instance.GetThumbnailURL(info, ref isFromStreamingAssetsFolder);
+            bool isLocal = false;
+            string url = ResourceUtil.instance.GetThumbnailURL(info, ref isLocal);
             // Set before loading starts. Load's callbacks compare against it to ignore a download
             // that finished after the cell moved on to another item.
             _CurrentRequestedURL = url;
 
-            if (isFromStreamingAssetsFolder)
+            if (isLocal)
             {
                 StartCoroutine(LoadLocalImg(url));
             }else{
@@ -180,9 +180,9 @@ public class ListItemCell : ListItemBase
                             // A download this cell no longer wants is not shown. It is still
                             // written to the thumbnail cache under the URL's file name without
                             // extension.
-                            string rawName1 = Path.GetFileNameWithoutExtension(imageURL);
-							string theChachedFilePath1 = System.IO.Path.Combine(GPGameHelper.GetFolderInTemp("Thumbnail"), rawName1);
-							result.WriteAllBytes(theChachedFilePath1);
+                            string rawName = Path.GetFileNameWithoutExtension(imageURL);
+							string theChachedFilePath = System.IO.Path.Combine(GPGameHelper.GetFolderInTemp("Thumbnail"), rawName);
+							result.WriteAllBytes(theChachedFilePath);
 
                         }
                         else

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class LoadingController : MonoBehaviour
 {
     public static LoadingController instance;
-    private AsyncOperation asy;
+    private AsyncOperation homeLoad;
     void Start()
     {
         if (instance == null)
@@ -16,9 +16,9 @@ public class LoadingController : MonoBehaviour
 
         RemoteConfig.LoadingConfig();
         AndroidStatusBar.statusBarState = AndroidStatusBar.States.TranslucentOverContent;
-        asy = SceneManager.LoadSceneAsync("Home");
+        homeLoad = SceneManager.LoadSceneAsync("Home");
         // Home loads in the background but activates only when Skip releases it.
-        asy.allowSceneActivation = false;
+        homeLoad.allowSceneActivation = false;
         ResourceUtil.instance.LoadLocalFileList();
         Skip();
     }
@@ -33,12 +33,12 @@ public class LoadingController : MonoBehaviour
         // after one second.
         if (GobalController.instance.FirstStart == 0 || IsNextDay())//第一次启动游戏则自动加载完成
         {
-            asy.allowSceneActivation = true;
+            homeLoad.allowSceneActivation = true;
         } else //否则1秒后自动加载完成
         {
             TimerSchedule.Schedule(this, 1, () =>
             {
-                asy.allowSceneActivation = true;
+                homeLoad.allowSceneActivation = true;
             });
         }
     }

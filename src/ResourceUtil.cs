@@ -44,17 +44,17 @@ public class ResourceUtil : MonoBehaviour {
 		if(!string.IsNullOrEmpty(likeName)&&likeList.IndexOf(likeName)==-1){
 			likeList.Insert(0,likeName);
 		}
-		string _jsonFilePath = Path.Combine(Application.persistentDataPath,".like");
+		string _likeFilePath = Path.Combine(Application.persistentDataPath,".like");
 		// Liked names of items not listed yet (the remote list not loaded) are kept.
 		List<string> _lines = new List<string>(likeList);
-		if(File.Exists(_jsonFilePath)){
-			foreach (string _name in File.ReadAllLines(_jsonFilePath)) {
+		if(File.Exists(_likeFilePath)){
+			foreach (string _name in File.ReadAllLines(_likeFilePath)) {
 				if(_lines.IndexOf(_name)==-1 && itemList.Find(_item=>_item.RawName==_name)==null){
 					_lines.Add(_name);
 				}
 			}
 		}
-		File.WriteAllLines(_jsonFilePath, _lines.ToArray());
+		File.WriteAllLines(_likeFilePath, _lines.ToArray());
 	}
 
 	/// <summary>
@@ -62,9 +62,9 @@ public class ResourceUtil : MonoBehaviour {
 	/// </summary>
 	public void LoadLikeList(){
 		likeList.Clear();
-		string _jsonFilePath = Path.Combine(Application.persistentDataPath,".like");
-		if(File.Exists(_jsonFilePath)){
-			string[] likeArray = File.ReadAllLines(_jsonFilePath);
+		string _likeFilePath = Path.Combine(Application.persistentDataPath,".like");
+		if(File.Exists(_likeFilePath)){
+			string[] likeArray = File.ReadAllLines(_likeFilePath);
 			for (int i = 0; i < likeArray.Length; i++) {
 				ItemInfo _info = instance.itemList.Find(_item=>_item.RawName==likeArray[i]);
 				if(_info!=null){

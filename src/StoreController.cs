@@ -8,7 +8,7 @@ public class StoreController : MonoBehaviour {
     public Animator loadingAimator;
     public RectTransform content;//UI图片
     public GameObject down;//箭头
-    private bool flag = false;
+    private bool scrolledDown = false;
     //新增加的按钮
     public GameObject WeekFreeButton;
     public GameObject WeekButton;
@@ -25,12 +25,12 @@ public class StoreController : MonoBehaviour {
 	/// Shows or hides the panel. The weekly button pair follows "week_subscribed". Closing also
 	/// hides the shared loading animation if it is showing.
 	/// </summary>
-	public void Open(bool flag)
+	public void Open(bool open)
     {
-        gameObject.SetActive(flag);
+        gameObject.SetActive(open);
         // The arrow image is hidden on every open and close; ClickDown only flips its scale.
         down.GetComponent<Image>().enabled = false;
-        if (flag)
+        if (open)
         {
             if (PlayerPrefs.GetString("week_subscribed", "False") == "true")
             {
@@ -67,8 +67,8 @@ public class StoreController : MonoBehaviour {
     public void ClickDown()
     {
         // Alternates the content between the top and an offset of 1956.6, flipping the arrow
-        // vertically each time; flag records which position is showing.
-        if (!flag)
+        // vertically each time; scrolledDown records which position is showing.
+        if (!scrolledDown)
             {
                 down.transform.localScale = new Vector3(1, -1, 0);
                 content.anchoredPosition = new Vector2(0, 1956.6f);
@@ -78,6 +78,6 @@ public class StoreController : MonoBehaviour {
                 down.transform.localScale = new Vector3(1, 1, 0);
                 content.anchoredPosition = new Vector2(0, 0);
             }
-            flag = !flag;
+            scrolledDown = !scrolledDown;
     }
 }

@@ -24,11 +24,11 @@ namespace PrineLia
             }
             // Diagonal in inches: 1080 by 1920 at 440 dpi gives about 2.45 by 4.36, so 5.0, a
             // phone. Zero dpi gives infinity, a tablet.
-            float _w = Screen.width / Screen.dpi;
-            float _h = Screen.height / Screen.dpi;
-            float _s = Mathf.Sqrt(_w * _w + _h * _h);
+            float _widthInches = Screen.width / Screen.dpi;
+            float _heightInches = Screen.height / Screen.dpi;
+            float _diagonalInches = Mathf.Sqrt(_widthInches * _widthInches + _heightInches * _heightInches);
 
-            if (_s > 6.5f)
+            if (_diagonalInches > 6.5f)
             { // 如果大于6.5寸，我们认为是平板
                 return false;
             }
